@@ -1,0 +1,170 @@
+using System.Net;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using System.Threading;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
+
+/// <summary>
+/// Downloads one URL to a file on a background task. After any failure it retries until it succeeds
+/// or StopDownload is called.
+/// </summary>
+public class DownloadThread
+{
+	private bool isStoped;
+	private DownloadState mState = DownloadState.DOWNLOADING;
+	private Task mTask;
+
+
+    public delegate void UIThreadDelegate(long cur, long total, DownloadUpdateState isFinish);
+    private UIThreadDelegate mDownloadedBytes;
+
+	public long curDownloadBytes;
+
+	public long totalDownloadBytes;
+
+	/// <summary>
+	/// Reports NOT_START until BeginDownload runs. Once a stop is requested it reports STOPING,
+	/// even after the task has ended.
+	/// </summary>
+	public DownloadState downloadState
+	{
+		get
+		{
+			if (mTask == null)
+			{
+				return DownloadState.NOT_START;
+			}
+			if (isStoped && mTask != null)
+			{
+				return DownloadState.STOPING;
+			}
+			return mState;
+		}
+	}
+
+	/// <summary>
+	/// Only sets a flag. The task sees it between 1 KB reads or during the retry wait, then reports
+	/// CANCEL_SUC.
+	/// </summary>
+	public void StopDownload()
+	{
+		isStoped = true;
+	}
+
+	private static bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+	{
+		return sslPolicyErrors == SslPolicyErrors.None;
+	}
+
+	public void BeginDownload(string URL, string filename, UIThreadDelegate downloadedBytes)
+	{
+		mDownloadedBytes = downloadedBytes;
+		// A second call only replaces the progress callback; the running task keeps its URL and
+		// file.
+		if (mTask != null)
+		{
+			return;
+		}
+		mState = DownloadState.DOWNLOADING;
+		mTask = Task.Run(delegate
+		{
+			Stream stream = null;
+			Stream stream2 = null;
+			while (true)
+			{
+				try
+				{
+					ServicePointManager.ServerCertificateValidationCallback = ValidateServerCertificate;
+					HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
+					HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+					// ContentLength is -1 when the server sends no length, so the total passed to
+					// progress can be -1.
+					long num2 = (totalDownloadBytes = httpWebResponse.ContentLength);
+					stream = httpWebResponse.GetResponseStream();
+					// FileMode.Create truncates, so each retry restarts the file from zero bytes.
+					stream2 = new FileStream(filename, FileMode.Create);
+					long num7 = 0L;
+					byte[] array = new byte[1024];
+					int num = stream.Read(array, 0, array.Length);
+					if (isStoped)
+					{
+						stream2.Close();
+						stream.Close();
+						OnCancelTask();
+					}
+					else
+					{
+						while (num > 0)
+						{
+							num7 = (long)num + num7;
+							stream2.Write(array, 0, num);
+							curDownloadBytes = num7;
+							if (isStoped)
+							{
+								OnCancelTask();
+								stream2.Close();
+								stream.Close();
+								return;
+							}
+							num = stream.Read(array, 0, array.Length);
+							if (isStoped)
+							{
+								OnCancelTask();
+								stream2.Close();
+								stream.Close();
+								return;
+							}
+							mDownloadedBytes?.Invoke(num7, num2, DownloadUpdateState.UPDATE_PROGRESS);
+						}
+						stream2.Close();
+						stream.Close();
+						mState = DownloadState.FINISHED;
+						// On success the total is the number of bytes written, not the header
+						// length.
+						mDownloadedBytes?.Invoke(num7, num7, DownloadUpdateState.DOWNLOAD_SUC);
+					}
+				}
+				catch (Exception)
+				{
+					// Waits about one second before retrying (100 sleeps of 10 ms) and checks for
+					// a stop after each sleep.
+					mDownloadedBytes?.Invoke(0L, 0L, DownloadUpdateState.DOWNLOAD_ERROR_RETRY);
+					int i;
+					for (i = 0; i < 100; i++)
+					{
+						Thread.Sleep(10);
+						if (isStoped)
+						{
+							if (stream2 != null)
+							{
+								stream2.Close();
+								stream.Close();
+							}
+							OnCancelTask();
+							return;
+						}
+					}
+					if (isStoped)
+					{
+						if (stream2 != null)
+						{
+							stream2.Close();
+							stream.Close();
+						}
+						OnCancelTask();
+						break;
+					}
+					continue;
+				}
+                break;
+			}
+		});
+	}
+
+	private void OnCancelTask()
+	{
+		mDownloadedBytes?.Invoke(0L, 0L, DownloadUpdateState.CANCEL_SUC);
+	}
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+/// <summary>
+/// Messages travel as name=value pairs built from the public fields of the subclass.
+/// </summary>
+public class MsgInfoBase
+{
+    public void DecodeParams(Dictionary<string, string> getParams)
+    {
+        FieldInfo[] fields = GetType().GetFields();
+        for (int i = 0; i < fields.Length; i++)
+        {
+            string name = fields[i].Name;
+            string value;
+            if (getParams.TryGetValue(name, out value))
+            {
+                fields[i].SetValue(this, NetMsgEvents.ConvertType(fields[i].FieldType, value));
+            }
+        }
+    }
+
+    public void DecodeParams(string p)
+    {
+        if (p == null || p == "")
+        {
+            return;
+        }
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        // EncodeParams escapes the whole string, separators included, so it is unescaped as a
+        // whole before splitting. A pair without '=' or a repeated name throws.
+        p =Uri.UnescapeDataString(p);
+        string[] array = p.Split('&');
+        for (int i = 0; i < array.Length; i++)
+        {
+            string[] array2 = array[i].Split('=');
+            dictionary.Add(array2[0], array2[1]);
+        }
+        DecodeParams(dictionary);
+    }
+
+    /// <summary>
+    /// Null fields are skipped, and the result is null if every field is null. For example,
+    /// CModifyWindowType with type 2 gives "type%3D2".
+    /// </summary>
+    public string EncodeParams()
+    {
+        FieldInfo[] fields = GetType().GetFields();
+        string text = "";
+        bool flag = false;
+        for (int i = 0; i < fields.Length; i++)
+        {
+            string name = fields[i].Name;
+            object value = fields[i].GetValue(this);
+            if (value != null)
+            {
+                text =string.Concat(text,name, "=", value != null ? value.ToString() : null, (i == fields.Length - 1) ? "" : "&");
+                flag = true;
+            }
+        }
+        if (flag)
+        {
+            return Uri.EscapeDataString(text);
+        }
+        return null;
+    }
+}
+public class CPutWindows : MsgInfoBase
+{
+	public int mPid;
+
+	public long mHwd;
+
+	public string mFileName;
+
+	public long mReplacePid;
+
+	public int position;
+}
+public class SPutWindowRes : MsgInfoBase
+{
+	public int retCode = 1;
+}
+public class CModifyWindowType : MsgInfoBase
+{
+	public int type;
+}
+public class CDefaultResult : MsgInfoBase
+{
+	public int retCode = -1;
+}
