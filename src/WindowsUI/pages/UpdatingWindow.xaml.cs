@@ -63,7 +63,7 @@ namespace WindowsUI.pages
 
         private void _OnDownloadProgressUpdate(long cur, long total, DownloadUpdateState progressState)
         {
-            if (progressState != DownloadUpdateState.DOWNLOADING)
+            if (progressState != DownloadUpdateState.UPDATE_PROGRESS)
             {
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new DownloadThread.UIThreadDelegate(this.OnDownloadProgressUpdate), cur, total, progressState);
                 return;
@@ -87,7 +87,7 @@ namespace WindowsUI.pages
             }
             else if (state != DownloadUpdateState.DOWNLOAD_ERROR_RETRY)
             {
-                if (state == DownloadUpdateState.DOWNLOADING)
+                if (state == DownloadUpdateState.UPDATE_PROGRESS)
                 {
                     int percent = (int)((cur / (total * 1.0f)) * 100);
                     progress.SetProgress(percent);
