@@ -159,10 +159,10 @@ namespace WindowsUI.comps
             mScreenPoint.X = mCursorPoint.X;
             mScreenPoint.Y = mCursorPoint.Y;
 
-            // Screen cursor position in this control's coordinates; the bounds test uses Width and
-            // Height, which are NaN when not set, so the test then fails.
+            // Screen cursor position in this control's coordinates, tested against the laid-out
+            // size.
             Point position = this.PointFromScreen(mScreenPoint);
-            if (position.X >= 0 && position.Y >= 0 && position.X <= this.Width && position.Y <= this.Height)
+            if (position.X >= 0 && position.Y >= 0 && position.X <= this.ActualWidth && position.Y <= this.ActualHeight)
                 return true;
 
             return false;
