@@ -59,6 +59,15 @@ public class NetMsgConnector
 
 	public void Init(NetType type)
 	{
+		mType = type;
+		int listenPort = type == NetType.UI ? UI_LISNTEN_PORT : UNITYLISNTEN_PORT;
+		int sendPort = type == NetType.UI ? UNITYLISNTEN_PORT : UI_LISNTEN_PORT;
+		HTTP_LISTEN_URL = "http://localhost:" + listenPort + "/";
+		HTTP_SEND_URL = "http://localhost:" + sendPort;
+		mUrlBeanCache[NetMsgEvents.MODIFY_WINDOWS_MODE] = new KeyValuePair<Type, Type>(typeof(CModifyWindowType), typeof(CDefaultResult));
+		mUrlBeanCache[NetMsgEvents.ADD_WINDOWS] = new KeyValuePair<Type, Type>(typeof(CPutWindows), typeof(SPutWindowRes));
+		mAsyncCallBack = GetContextCallBack;
+		BeginHttp();
 	}
 
 	public void RegEventCall(OnNewMsgDelegate newMsgCall)
@@ -175,6 +184,10 @@ public class NetMsgConnector
 
 	public void SendHttpMsg(string urlEndFix, OnHttpResultDelegate call, MsgInfoBase cib)
 	{
+		Task.Run(delegate
+		{
+			SendHttpAsync(HTTP_SEND_URL, urlEndFix, call, cib);
+		});
 	}
 
 	/// <summary>
@@ -296,7 +309,7 @@ public class NetMsgConnector
     {
         string url = null;
         string appSecret = "YOUR_APP_SECRET";
-        url = "https://upgrade-api.example/tdp-api/f-operate/v1/getOperateUpgradeList";
+        url = Consts.UPDATE_URL + "/tdp-api/f-operate/v1/getOperateUpgradeList";
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         dictionary.Add("appId", "YOUR_APP_ID");
         dictionary.Add("clientType", "eldalia_windows");
@@ -434,5 +447,11 @@ public class NetMsgConnector
 
 	public void Destory()
 	{
+		if (mListener != null)
+		{
+			mListener.Stop();
+			mListener.Close();
+			mListener = null;
+		}
 	}
 }
