@@ -12,7 +12,7 @@ namespace WindowsUI.pages
         public string path;
         public void Init()
         {
-            ((WindowsUI.comps.EldaliaPlayer)this.videoFrame.Content).ResetMeida(path);
+            (player = (WindowsUI.comps.EldaliaPlayer)this.videoFrame.Content).ResetMeida(path);
         }
     }
     /// <summary>
