@@ -128,6 +128,9 @@ public class DownloadThread
 				}
 				catch (Exception)
 				{
+					// The streams of the failed try are closed, so the retry can open the file again.
+					stream2?.Close();
+					stream?.Close();
 					// Waits about one second before retrying (100 sleeps of 10 ms) and checks for
 					// a stop after each sleep.
 					mDownloadedBytes?.Invoke(0L, 0L, DownloadUpdateState.DOWNLOAD_ERROR_RETRY);

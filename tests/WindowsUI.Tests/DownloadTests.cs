@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Threading;
 using WindowsUI.scripts;
 using Xunit;
@@ -86,6 +90,43 @@ namespace WindowsUI.Tests
                 Assert.True(NetMsgConnector.ins.CancelDownload(url));
                 Assert.True(cancelled.WaitOne(10000));
                 Assert.Null(NetMsgConnector.ins.GetDownloadThread(url));
+            }
+        }
+
+        [Fact]
+        public void DownloadBrokenOffMidwayIsRetriedToTheEnd()
+        {
+            // The first connection is reset after part of the body, the next one gets it whole.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(delegate
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    using (Socket socket = listener.AcceptSocket())
+                    {
+                        StreamReader request = new StreamReader(new NetworkStream(socket));
+                        while (request.ReadLine().Length > 0) { }
+                        socket.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + sPackage.Length + "\r\nConnection: close\r\n\r\n"));
+                        socket.Send(sPackage, i == 0 ? 64 * 1024 : sPackage.Length, SocketFlags.None);
+                        if (i == 0) socket.LingerState = new LingerOption(true, 0);
+                    }
+                }
+            });
+            using (new WorkFolder())
+            {
+                string url = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/broken.zip";
+                ManualResetEvent done = new ManualResetEvent(false);
+                NetMsgConnector.ins.DownloadFile(url, "broken.zip", (cur, all, state) =>
+                {
+                    if (state == DownloadUpdateState.DOWNLOAD_SUC) done.Set();
+                });
+
+                bool finished = done.WaitOne(10000);
+                NetMsgConnector.ins.CancelDownload(url);
+                listener.Stop();
+                Assert.True(finished);
+                Assert.Equal(sPackage, File.ReadAllBytes("broken.zip"));
             }
         }
 
