@@ -28,21 +28,23 @@ public class MsgInfoBase
             return;
         }
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        // EncodeParams escapes the whole string, separators included, so it is unescaped as a
-        // whole before splitting. A pair without '=' or a repeated name throws.
+        // EncodeParams escapes each value and then the whole string, separators included, so it is
+        // unescaped as a whole before splitting and each value once more after. A pair without '='
+        // or a repeated name throws.
         p =Uri.UnescapeDataString(p);
         string[] array = p.Split('&');
         for (int i = 0; i < array.Length; i++)
         {
             string[] array2 = array[i].Split('=');
-            dictionary.Add(array2[0], array2[1]);
+            dictionary.Add(array2[0], Uri.UnescapeDataString(array2[1]));
         }
         DecodeParams(dictionary);
     }
 
     /// <summary>
-    /// Null fields are skipped, and the result is null if every field is null. For example,
-    /// CModifyWindowType with type 2 gives "type%3D2".
+    /// Null fields are skipped, and the result is null if every field is null. Each value is
+    /// escaped, so '&amp;' and '=' in it survive. For example, CModifyWindowType with type 2 gives
+    /// "type%3D2".
     /// </summary>
     public string EncodeParams()
     {
@@ -55,7 +57,7 @@ public class MsgInfoBase
             object value = fields[i].GetValue(this);
             if (value != null)
             {
-                text =string.Concat(text,name, "=", value != null ? value.ToString() : null, (i == fields.Length - 1) ? "" : "&");
+                text =string.Concat(text,name, "=", value != null ? Uri.EscapeDataString(value.ToString()) : null, (i == fields.Length - 1) ? "" : "&");
                 flag = true;
             }
         }

@@ -40,11 +40,11 @@ namespace WindowsUI.Tests
                 MsgInfoBase reply = null;
                 ManualResetEvent done = new ManualResetEvent(false);
                 NetMsgConnector.ins.SendHttpMsg("/addWindow", res => { reply = res; done.Set(); },
-                    new CPutWindows { mPid = 1234, mHwd = 5678, position = 2 });
+                    new CPutWindows { mPid = 1234, mHwd = 5678, mFileName = "R&D=1.exe", position = 2 });
 
                 Assert.True(done.WaitOne(10000));
                 Assert.Equal("/addWindow", path);
-                Assert.Equal(new object[] { 1234, 5678L, 2, null }, new object[] { received.mPid, received.mHwd, received.position, received.mFileName });
+                Assert.Equal(new object[] { 1234, 5678L, 2, "R&D=1.exe" }, new object[] { received.mPid, received.mHwd, received.position, received.mFileName });
                 Assert.Equal(0, Assert.IsType<SPutWindowRes>(reply).retCode);
             }
         }
