@@ -126,8 +126,9 @@ public class NetMsgConnector
 	}
 
 	/// <summary>
-	/// An unknown path throws KeyNotFoundException, which is logged and gives null. CreateInstance
-	/// is given the simple Name, so message types must be declared outside any namespace.
+	/// An unknown path throws KeyNotFoundException, which is logged and gives null, answered with an
+	/// empty body. CreateInstance is given the simple Name, so message types must be declared
+	/// outside any namespace.
 	/// </summary>
 	private MsgInfoBase HandleMsg(string urlEndFix, string getParams)
 	{
@@ -144,9 +145,12 @@ public class NetMsgConnector
 		return null;
 	}
 
+	/// <summary>
+	/// No reply message, as HandleMsg gives for an unknown path, encodes as null: an empty body.
+	/// </summary>
 	private string EncodeObjs(MsgInfoBase info)
 	{
-		return info.EncodeParams();
+		return info?.EncodeParams();
 	}
 
 	/// <summary>

@@ -72,6 +72,15 @@ namespace WindowsUI.Tests
             CDefaultResult result = new CDefaultResult();
             result.DecodeParams(body);
             Assert.Equal(0, result.retCode);
+
+            // A path with no message type is still answered, with an empty body.
+            request = WebRequest.Create("http://localhost:39998/unknown");
+            request.Timeout = 5000;
+            using (WebResponse response = request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+            {
+                Assert.Equal("", reader.ReadToEnd());
+            }
         }
     }
 }
