@@ -18,6 +18,9 @@ namespace WindowsUI.comps
         private DispatcherTimer timer = new DispatcherTimer();//音乐播放器：计时器
 
         private string? videoUrl;
+
+        // True while TimerTick moves the slider, so Slider_ValueChanged does not seek back.
+        private bool mTimerMovingSlider;
         
         /// <summary>
         /// Shared by both hover handlers; From is reset to the current opacity on each use so a
@@ -28,6 +31,7 @@ namespace WindowsUI.comps
         public EldaliaPlayer()
         {
             InitializeComponent();
+            timer.Tick += new EventHandler(TimerTick);//计时器事件
         }
 
         /// <summary>
@@ -57,9 +61,6 @@ namespace WindowsUI.comps
             // hides.
             playBtn_Click(null, null);
             timer.Interval = TimeSpan.FromMilliseconds(100);//时间间隔
-            // The handler is added on every call, so repeated resets attach TimerTick once more
-            // each time.
-            timer.Tick += new EventHandler(TimerTick);//计时器事件
             timer.Start();
         }
 
@@ -67,9 +68,10 @@ namespace WindowsUI.comps
         {
             // Substring(0, 8) keeps "hh:mm:ss" from TimeSpan.ToString(), dropping any fraction.
             videoProgress.ToolTip = mediaElement.Position.ToString().Substring(0, 8);//鼠标指向进度条会出现提示
-            // Setting Value raises Slider_ValueChanged, which writes Position back from this
-            // value.
+            // Setting Value raises Slider_ValueChanged, which skips the seek while the flag is set.
+            mTimerMovingSlider = true;
             videoProgress.Value = mediaElement.Position.TotalMilliseconds;
+            mTimerMovingSlider = false;
             videoTime.Content = string.Format("{0}{1:00}:{2:00}:{3:00}", "", mediaElement.Position.Hours, mediaElement.Position.Minutes, mediaElement.Position.Seconds);//显示视频播放进度
         }
         
@@ -117,6 +119,7 @@ namespace WindowsUI.comps
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             ///通过slider滑块改变歌曲的播放位置
+            if (mTimerMovingSlider) return;
             int SliderValue = (int)videoProgress.Value;//滑块的值赋给滑块值
             // The slider is measured in milliseconds, matching Maximum set in MediaOpened; the
             // cast to int truncates the fraction.
