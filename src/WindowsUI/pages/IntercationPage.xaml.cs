@@ -41,8 +41,6 @@ namespace WindowsUI.pages
         public IntercationPage()
         {
             InitializeComponent();
-            CtrlCenter.ins.dragCtrl.onDropDownAction += onDropDownAction;
-            CtrlCenter.ins.dragCtrl.RegAppDragStateChange(OnAppDragStateChangeCall);
             Init();
         }
 
@@ -94,11 +92,30 @@ namespace WindowsUI.pages
         }
 
         /// <summary>
-        /// Runs after Init, so RecoverState uses the config built there and selects the saved
-        /// layout.
+        /// Runs after Init, so RecoverState uses the config read there and selects the saved
+        /// layout. Fills the lists and registers the handlers that OnUnload clears and removes, so
+        /// a reload of this same instance works too.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e) 
         {
+            // The lists are empty on the first load and after OnUnload, and only then are the
+            // handlers missing too.
+            if (mLeftMenuBtns.Count == 0)
+            {
+                CtrlCenter.ins.dragCtrl.onDropDownAction += onDropDownAction;
+                CtrlCenter.ins.dragCtrl.RegAppDragStateChange(OnAppDragStateChangeCall);
+
+                mLeftMenuBtns.Add(selectModeDoubleView);
+                mLeftMenuBtns.Add(selectModeThreeView);
+                mLeftMenuBtns.Add(selectModeFiveView);
+
+                for (int i = 0; i < mNormalImgPaths.Length; i++)
+                {
+                    mSelectedImages.Add(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;component/resources/" + mSelectedImgPaths[i], UriKind.RelativeOrAbsolute)));
+                    mNormalImages.Add(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;component/resources/" + mNormalImgPaths[i], UriKind.RelativeOrAbsolute)));
+                }
+            }
+
             CtrlCenter.ins.actionPage = this;
             RecoverState();
         }
@@ -107,24 +124,18 @@ namespace WindowsUI.pages
             this.Unloaded += OnUnload;
             this.Loaded += OnLoaded;
 
-            mLeftMenuBtns.Add(selectModeDoubleView);
-            mLeftMenuBtns.Add(selectModeThreeView);
-            mLeftMenuBtns.Add(selectModeFiveView);
-
             mLeftMenuIcons.Add(0, new List<Image>() { doubleLeftIcon, doubleRightIcon });
             mLeftMenuIcons.Add(1, new List<Image>() { threeLeftIcon, threeMiddleIcon, threeRightIcon });
             mLeftMenuIcons.Add(2, new List<Image>() { fiveLeftTopIcon, fiveRightTopIcon, fiveLeftBottomIcon, fiveMiddleIcon, fiveRightBottomIcon });
 
-            for (int i = 0; i < mNormalImgPaths.Length; i++)
+            // Starts from the saved config, or from a fresh one with the background enabled when
+            // none was saved, and writes it out.
+            mLocalCfg = CfgHandler.ReadProcessCfg();
+            if (mLocalCfg == null)
             {
-                mSelectedImages.Add(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;component/resources/" + mSelectedImgPaths[i], UriKind.RelativeOrAbsolute)));
-                mNormalImages.Add(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;component/resources/" + mNormalImgPaths[i], UriKind.RelativeOrAbsolute)));
+                mLocalCfg = new WindowsCfg();
+                mLocalCfg.closeBg = false;
             }
-
-            // Starts from a fresh config with the background enabled and writes it out, replacing
-            // what was stored before.
-            mLocalCfg = new WindowsCfg();
-            mLocalCfg.closeBg = false;
             CfgHandler.WriteProcessCfg(mLocalCfg);
             this.SmallVersionShow.Content = "ver.1.0.0";
         }
@@ -198,8 +209,9 @@ namespace WindowsUI.pages
 
                 NetMsgConnector.ins.SendHttpMsg("/addWindow", onMsgRes, putWindow);                                
             }
-            catch (Exception)
+            catch (Exception ex)
             { 
+                EldaliaLog.Error(new object[] { "IntercationPage.onDropDownAction:" + ex });
             }
         }
         private void onMsgRes(MsgInfoBase mib) { }
@@ -229,8 +241,7 @@ namespace WindowsUI.pages
         }
 
         /// <summary>
-        /// Clearing mLeftMenuBtns makes RecoverState fail on a later reload of this same instance,
-        /// because Init is not run again.
+        /// OnLoaded fills the lists and registers the handlers again on a later reload.
         /// </summary>
         protected void OnUnload(object sender, RoutedEventArgs e)
         {
