@@ -32,15 +32,14 @@ namespace WindowsUI.scripts
     public enum WindowsHookID_WH_CBT_CODE_TYPE : int
     {
         /// <summary>
-        /// CBT hook codes run on from 0 by implicit numbering, so inserting a member shifts all
-        /// later values.
+        /// CBT hook codes as Win32 numbers them.
         /// </summary>
-        HCBT_ACTIVATE = 0,
-        HCBT_CLICKSKIPPED,
-        HCBT_CREATEWND,
-        HCBT_DESTROYWND,
-        HCBT_MINMAX,
-        HCBT_MOVESIZE
+        HCBT_ACTIVATE = 5,
+        HCBT_CLICKSKIPPED = 6,
+        HCBT_CREATEWND = 3,
+        HCBT_DESTROYWND = 4,
+        HCBT_MINMAX = 1,
+        HCBT_MOVESIZE = 0
     }
 
     //WM_SYSCOMMAND 消息参数
@@ -263,8 +262,8 @@ namespace WindowsUI.scripts
         /// </summary>
         LEFT_DOWN = 0x02,
         LEFT_UP = 0x04,
-        RIGHT_DOWN = 0x10,
-        RIGHT_UP = 0x20,
+        RIGHT_DOWN = 0x08,
+        RIGHT_UP = 0x10,
         MOUSE_ACTIVE = 0x80,
         MOUSE_MOVE = 0x100,
         MOUSE_LEFT_CLICK_MOVE = 0x200,
