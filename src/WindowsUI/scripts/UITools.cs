@@ -125,14 +125,23 @@ namespace WindowsUI.scripts
         {
             if (m_unityProcess != null) return;
             // The path is relative to the current working directory, not to the executable's
-            // folder.
-            m_unityProcess = System.Diagnostics.Process.Start(".\\lib\\EldaliaWindows.exe");
+            // folder. A viewer that cannot be started is logged, and the window is restored below.
+            try
+            {
+                m_unityProcess = System.Diagnostics.Process.Start(".\\lib\\EldaliaWindows.exe");
+            }
+            catch (Exception ex)
+            {
+                EldaliaLog.Error(new object[] { "WaitUnityHandler.StartUnity:" + ex });
+            }
+            System.Diagnostics.Process process = m_unityProcess;
             if (m_unityProcess != null)
             {
                 m_unityProcess.WaitForExit();
             }
             m_Thread = null;
             m_unityProcess = null;
+            process?.Dispose();
             EldaliaLog.Debug(new object[] { "WaitUnityHandler.EndUnity:" + System.DateTime.UtcNow.ToString() });
             // WPF windows may only be touched on their own thread, so the restore is posted
             // through the dispatcher.
@@ -145,9 +154,11 @@ namespace WindowsUI.scripts
         /// </summary>
         public void StopUnityThread()
         {
-            if (m_unityProcess != null)
+            // A local copy, since the watcher thread may clear the field at any moment.
+            System.Diagnostics.Process process = m_unityProcess;
+            if (process != null)
             {
-                m_unityProcess.Kill();
+                process.Kill();
                 m_unityProcess = null;
             }
         }
@@ -191,11 +202,14 @@ namespace WindowsUI.scripts
         /// </summary>
         public void RegProcessHwd(System.IntPtr hwd) 
         {
-            for (int i = 0; i < mWatchPtrs.Count; i++)
+            lock (mWatchPtrs)
             {
-                if (mWatchPtrs[i].ToInt32() == hwd.ToInt32()) return;
+                for (int i = 0; i < mWatchPtrs.Count; i++)
+                {
+                    if (mWatchPtrs[i].ToInt32() == hwd.ToInt32()) return;
+                }
+                mWatchPtrs.Add(hwd);
             }
-            mWatchPtrs.Add(hwd);
         }
 
         /// <summary>
@@ -205,13 +219,16 @@ namespace WindowsUI.scripts
         {
             while(true)
             {
-                for (int i = 0; i < mWatchPtrs.Count; i++)
+                lock (mWatchPtrs)
                 {
-                    if (DLLHelper.IsWindow(mWatchPtrs[i]) == false)
+                    for (int i = 0; i < mWatchPtrs.Count; i++)
                     {
-                        // A dead handle stays in the list until OnAppClose runs on the UI thread,
-                        // so it can be posted more than once before removal.
-                        m_MainWindow.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ProcessCloseCall(OnAppClose), mWatchPtrs[i]);
+                        if (DLLHelper.IsWindow(mWatchPtrs[i]) == false)
+                        {
+                            // A dead handle leaves the list as it is posted, so it is posted once.
+                            m_MainWindow.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ProcessCloseCall(OnAppClose), mWatchPtrs[i]);
+                            mWatchPtrs.RemoveAt(i--);
+                        }
                     }
                 }
                 System.Threading.Thread.Sleep(100);
@@ -219,18 +236,21 @@ namespace WindowsUI.scripts
         }
 
         /// <summary>
-        /// The callback runs before the handle is removed, so it still sees the handle in
-        /// mWatchPtrs.
+        /// The watch thread removes the handle as it posts it, so the loop below finds it only if
+        /// it was registered again since.
         /// </summary>
         private void OnAppClose(System.IntPtr hwd) 
         {
             if (mProcessCloseCallBack != null) mProcessCloseCallBack(hwd);
-            for (int i = 0; i < mWatchPtrs.Count; i++)
+            lock (mWatchPtrs)
             {
-                if (mWatchPtrs[i] == hwd)
+                for (int i = 0; i < mWatchPtrs.Count; i++)
                 {
-                    mWatchPtrs.RemoveAt(i);
-                    break;
+                    if (mWatchPtrs[i] == hwd)
+                    {
+                        mWatchPtrs.RemoveAt(i);
+                        break;
+                    }
                 }
             }
         }
