@@ -89,6 +89,10 @@ public class EldaliaLog
 		string text = string.Empty;
 		for (int i = 0; i < content.Length; i++)
 		{
+			if (i > 0)
+			{
+				text += spe;
+			}
 			if (content[i] == null)
 			{
 				text += "null";

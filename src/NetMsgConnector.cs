@@ -172,8 +172,7 @@ public class NetMsgConnector
 		{
 			BinaryFormatter binaryFormatter = new BinaryFormatter();
 			binaryFormatter.Serialize(memoryStream, obj);
-			// GetBuffer returns the internal buffer, which can be longer than the serialized data.
-			return memoryStream.GetBuffer();
+			return memoryStream.ToArray();
 		}
 	}
 
@@ -213,9 +212,10 @@ public class NetMsgConnector
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(preFix + urlEndFix);
 		httpWebRequest.Method = "GET";
 		httpWebRequest.UserAgent = null;
+		HttpWebResponse httpWebResponse = null;
 		try
 		{
-			HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+			httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 			StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
 			string getParams = streamReader.ReadToEnd();
 			msgInfoBase.DecodeParams(getParams);
@@ -228,6 +228,9 @@ public class NetMsgConnector
 		}
 		catch (Exception)
 		{
+			// Closing the response also closes its stream, so a failed decode leaves no connection
+			// open.
+			httpWebResponse?.Close();
 		}
 	}
 

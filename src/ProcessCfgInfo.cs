@@ -27,10 +27,12 @@ public class ProcessCfgInfo
 		{
 			// GetProcessById throws once the process has exited. MainModule can throw for
 			// processes this app cannot open.
-			Process processById = Process.GetProcessById(pid);
-			if (processById != null)
+			using (Process processById = Process.GetProcessById(pid))
 			{
-				fileName = processById.MainModule.FileName;
+				if (processById != null)
+				{
+					fileName = processById.MainModule.FileName;
+				}
 			}
 		}
 		else

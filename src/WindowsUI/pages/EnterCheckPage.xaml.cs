@@ -51,6 +51,7 @@ namespace WindowsUI.pages
             // so it depends on how the app was launched.
             proc.StartInfo.FileName = System.IO.Directory.GetCurrentDirectory() + "/resources/help_video/private.html";
             proc.Start();
+            proc.Dispose();
         }
 
         private void PrivateStateUnSelected(object sender, RoutedEventArgs e)
