@@ -134,10 +134,11 @@ namespace WindowsUI.scripts
             {
                 EldaliaLog.Error(new object[] { "WaitUnityHandler.StartUnity:" + ex });
             }
+            // A local copy, since StopUnityThread may clear the field at any moment.
             System.Diagnostics.Process process = m_unityProcess;
-            if (m_unityProcess != null)
+            if (process != null)
             {
-                m_unityProcess.WaitForExit();
+                process.WaitForExit();
             }
             m_Thread = null;
             m_unityProcess = null;
