@@ -75,7 +75,7 @@ public class CfgHandler
 
 	public static void WriteProcessCfg(WindowsCfg wc)
 	{
-		WriteCfg("./lib/temp/WindowsCfg.json", wc);
+		WriteCfg(SHOW_PROCESS_CFG_WRITE_PATH, wc);
 	}
 
 	/// <summary>
@@ -117,7 +117,7 @@ public class CfgHandler
 
 	public static WindowsCfg ReadProcessCfg()
 	{
-		return ReadCfg<WindowsCfg>("./lib/temp/WindowsCfg.json");
+		return ReadCfg<WindowsCfg>(SHOW_PROCESS_CFG);
 	}
 
 	/// <summary>

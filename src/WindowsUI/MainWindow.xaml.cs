@@ -109,7 +109,7 @@ namespace WindowsUI
             // RefreshBackBtn and the menu setup below must stay after this line.
             InitializeComponent();
             // 默认显示
-            ReplacePage("pages/EnterCheckPage.xaml");
+            ReplacePage(Consts.PAGE_ENTER_CHECK);
             RefreshBackBtn();
 
 
@@ -125,7 +125,7 @@ namespace WindowsUI
             CtrlCenter.ins.Init();
             // The last saved version reply is shown at once, so the red points are right before
             // the online check answers. A null result leaves the menu showing no new version.
-            ossVersionData = CfgHandler.ReadCfg<JALLANORUpdateOSSResData>("./lib/temp/newVersionInfo.json");
+            ossVersionData = CfgHandler.ReadCfg<JALLANORUpdateOSSResData>(CfgHandler.NEW_VERSION_INFO);
             if (ossVersionData != null)
             {
                 ossVersionData.Init();
@@ -172,7 +172,7 @@ namespace WindowsUI
             // This replaces the cached data and the saved file together. A failed deserialize that
             // returns null therefore also overwrites the file with null.
             ossVersionData = JALLANORUpdateOSSResData.DeserializeJson(resJson);
-            CfgHandler.WriteCfg("./lib/temp/newVersionInfo.json", ossVersionData);
+            CfgHandler.WriteCfg(CfgHandler.NEW_VERSION_INFO, ossVersionData);
             Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new UIThreadDelegate(RefreshBtnState));
         }
 

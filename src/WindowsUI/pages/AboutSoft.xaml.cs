@@ -17,7 +17,7 @@ namespace WindowsUI.pages
             this.WindowStartupLocation = WindowStartupLocation.Manual;
             this.Top = MainWindow.Instance().Top + 176;
             this.Left = MainWindow.Instance().Left + 216;
-            version.Content = "版本: 1.0.0";
+            version.Content = "版本: " + Consts.VERSION_NAME;
         }
 
         private void Button_Close_Windows_Click(object sender, RoutedEventArgs e)

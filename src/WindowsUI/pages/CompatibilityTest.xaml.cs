@@ -127,8 +127,8 @@ namespace WindowsUI.pages
         private void goBeginBtn_Click(object sender, RoutedEventArgs e)
         {
             //跳转至智能眼镜运行
-            MainWindow.Instance().ReplacePage("pages/IntercationPage.xaml");
-            MainWindow.Instance().RemoveBackStack("pages/CompatibilityTest.xaml");
+            MainWindow.Instance().ReplacePage(Consts.BEGIN_INTERACTION);
+            MainWindow.Instance().RemoveBackStack(Consts.PAGE_COMPATIBILITY_TEST);
         }
 
         /// <summary>

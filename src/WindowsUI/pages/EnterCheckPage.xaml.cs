@@ -24,7 +24,7 @@ namespace WindowsUI.pages
 
         private void CheckComputer(object sender, MouseButtonEventArgs e)
         {
-            MainWindow.Instance().ReplacePage("pages/CompatibilityTest.xaml");
+            MainWindow.Instance().ReplacePage(Consts.PAGE_COMPATIBILITY_TEST);
         }
 
         private void canBeginBtn_Click(object sender, RoutedEventArgs e)
@@ -40,7 +40,7 @@ namespace WindowsUI.pages
             // ignored.
             if(CtrlCenter.ins.compCtrl.HasPassTheTest()) //跳转至智能眼镜运行
             {
-                MainWindow.Instance().ReplacePage("pages/IntercationPage.xaml");
+                MainWindow.Instance().ReplacePage(Consts.BEGIN_INTERACTION);
             }
         }
 

@@ -137,7 +137,7 @@ namespace WindowsUI.pages
                 mLocalCfg.closeBg = false;
             }
             CfgHandler.WriteProcessCfg(mLocalCfg);
-            this.SmallVersionShow.Content = "ver.1.0.0";
+            this.SmallVersionShow.Content = "ver." + Consts.VERSION_NAME;
         }
 
         private void RecoverState() 
@@ -163,7 +163,7 @@ namespace WindowsUI.pages
                 CModifyWindowType cm = new CModifyWindowType();
                 cm.type = index;
                 CtrlCenter.ins.dragCtrl.ClearDropInfos();
-                NetMsgConnector.ins.SendHttpMsg("/modifyWinMode", onMsgRes, cm);             
+                NetMsgConnector.ins.SendHttpMsg(NetMsgEvents.MODIFY_WINDOWS_MODE, onMsgRes, cm);             
                 EldaliaLog.Debug(new object[] { "InteractionPage.ModifyLeftBtnImgBg 切换左边页签:" + index });
             }
         }
@@ -207,7 +207,7 @@ namespace WindowsUI.pages
                     return;
                 }
 
-                NetMsgConnector.ins.SendHttpMsg("/addWindow", onMsgRes, putWindow);                                
+                NetMsgConnector.ins.SendHttpMsg(NetMsgEvents.ADD_WINDOWS, onMsgRes, putWindow);                                
             }
             catch (Exception ex)
             { 

@@ -21,7 +21,7 @@ namespace WindowsUI.pages
             Left = MainWindow.Instance().Left + 216;
             updateIntro.Text = MainWindow.Instance().newVersionInfo.Instrodution;
             CheckTipsNewVersion.Content = "检测到新版本" + MainWindow.Instance().newVersionInfo.VersionName + ",是否更新？";
-            CheckTipsCurVersion.Content = "当前版本号:1.0.0";
+            CheckTipsCurVersion.Content = "当前版本号:" + Consts.VERSION_NAME;
         }
 
         protected override void OnClosed(EventArgs e)

@@ -30,7 +30,7 @@ namespace WindowsUI.pages
             this.WindowStartupLocation = WindowStartupLocation.Manual;
             this.Top = MainWindow.Instance().Top + 154;
             this.Left = MainWindow.Instance().Left + 216;
-            this.curVersion.Content = "当前版本号:1.0.0";
+            this.curVersion.Content = "当前版本号:" + Consts.VERSION_NAME;
             CheckPageVisible();
         }
 
@@ -141,7 +141,7 @@ namespace WindowsUI.pages
             startInfo.Arguments =
                 MainWindow.Instance().newVersionInfo.Md5 + " " +
                 this.localUpdatePackageFile + " " +
-                Consts.FilterFiles + " " + "./lib/temp " + MainWindow.Instance().newVersionInfo.fixData.nextStartExe + " " +
+                Consts.FilterFiles + " " + Consts.UPDATE_SAVE_PATH + " " + MainWindow.Instance().newVersionInfo.fixData.nextStartExe + " " +
                 //update.exe wait this process exit.
                 WindowsUI.scripts.CtrlCenter.ins.selfProcessId
                 ;

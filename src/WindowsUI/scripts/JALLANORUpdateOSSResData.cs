@@ -47,7 +47,7 @@ namespace WindowsUI.scripts
             }
             // The constant is the version code built into this release; only a strictly greater
             // code counts as newer, so an equal code returns false.
-            return 20230210L < data[0].versionCode;
+            return Consts.VERSION_CODE < data[0].versionCode;
         }
 
         public string DownloadUrl
