@@ -44,28 +44,28 @@ public class CfgHandler
 	/// </summary>
 	public static void ReadConstCfg()
 	{
-		string[] array = File.ReadAllLines(CONST_CFG, Encoding.UTF8);
-		foreach (string text in array)
+		string[] lines = File.ReadAllLines(CONST_CFG, Encoding.UTF8);
+		foreach (string line in lines)
 		{
-			string[] array2 = text.Split('=');
-			if (array2[0].Equals("updateUrl"))
+			string[] parts = line.Split('=');
+			if (parts[0].Equals("updateUrl"))
 			{
-				Consts.UPDATE_URL = array2[1];
+				Consts.UPDATE_URL = parts[1];
 				EldaliaLog.Info("Consts.UPDATE_URL:" + Consts.UPDATE_URL);
 			}
-			else if (array2[0].Equals("update_exe"))
+			else if (parts[0].Equals("update_exe"))
 			{
-				Consts.UPDATE_EXE = array2[1];
+				Consts.UPDATE_EXE = parts[1];
 				EldaliaLog.Info("Consts.UPDATE_EXE:" + Consts.UPDATE_EXE);
 			}
-			else if (array2[0].Equals("help"))
+			else if (parts[0].Equals("help"))
 			{
-				Consts.HelpContent = array2[1];
+				Consts.HelpContent = parts[1];
 				EldaliaLog.Info("Consts.HelpContent:" + Consts.HelpContent);
 			}
-			else if (array2[0].Equals("filter_files"))
+			else if (parts[0].Equals("filter_files"))
 			{
-				Consts.FilterFiles = array2[1];
+				Consts.FilterFiles = parts[1];
 				EldaliaLog.Info("Consts.filter_files:" + Consts.FilterFiles);
 			}
 		}
@@ -142,8 +142,7 @@ public class CfgHandler
 
 	public static void WriteCfg(string path, object o)
 	{
-		JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
-		string contents = javaScriptSerializer.Serialize(o);
+		string contents = new JavaScriptSerializer().Serialize(o);
 		string directoryName = Path.GetDirectoryName(path);
 		// Creates the folder on the first write, e.g. ./lib/temp for LOCAL_DB.
 		if (!Directory.Exists(directoryName))
@@ -163,8 +162,7 @@ public class CfgHandler
 		{
 			return default(T);
 		}
-		JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
 		string input = File.ReadAllText(path, Encoding.UTF8);
-		return javaScriptSerializer.Deserialize<T>(input);
+		return new JavaScriptSerializer().Deserialize<T>(input);
 	}
 }

@@ -70,8 +70,8 @@ public class DownloadThread
 		mState = DownloadState.DOWNLOADING;
 		mTask = Task.Run(delegate
 		{
-			Stream stream = null;
-			Stream stream2 = null;
+			Stream responseStream = null;
+			Stream fileStream = null;
 			while (true)
 			{
 				try
@@ -81,69 +81,68 @@ public class DownloadThread
 					HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
 					// ContentLength is -1 when the server sends no length, so the total passed to
 					// progress can be -1.
-					long num2 = (totalDownloadBytes = httpWebResponse.ContentLength);
-					stream = httpWebResponse.GetResponseStream();
+					totalDownloadBytes = httpWebResponse.ContentLength;
+					responseStream = httpWebResponse.GetResponseStream();
 					// FileMode.Create truncates, so each retry restarts the file from zero bytes.
-					stream2 = new FileStream(filename, FileMode.Create);
-					long num7 = 0L;
-					byte[] array = new byte[1024];
-					int num = stream.Read(array, 0, array.Length);
+					fileStream = new FileStream(filename, FileMode.Create);
+					long downloaded = 0L;
+					byte[] buffer = new byte[1024];
+					int read = responseStream.Read(buffer, 0, buffer.Length);
 					if (isStoped)
 					{
-						stream2.Close();
-						stream.Close();
+						fileStream.Close();
+						responseStream.Close();
 						OnCancelTask();
 					}
 					else
 					{
-						while (num > 0)
+						while (read > 0)
 						{
-							num7 = (long)num + num7;
-							stream2.Write(array, 0, num);
-							curDownloadBytes = num7;
+							downloaded += read;
+							fileStream.Write(buffer, 0, read);
+							curDownloadBytes = downloaded;
 							if (isStoped)
 							{
 								OnCancelTask();
-								stream2.Close();
-								stream.Close();
+								fileStream.Close();
+								responseStream.Close();
 								return;
 							}
-							num = stream.Read(array, 0, array.Length);
+							read = responseStream.Read(buffer, 0, buffer.Length);
 							if (isStoped)
 							{
 								OnCancelTask();
-								stream2.Close();
-								stream.Close();
+								fileStream.Close();
+								responseStream.Close();
 								return;
 							}
-							mDownloadedBytes?.Invoke(num7, num2, DownloadUpdateState.UPDATE_PROGRESS);
+							mDownloadedBytes?.Invoke(downloaded, totalDownloadBytes, DownloadUpdateState.UPDATE_PROGRESS);
 						}
-						stream2.Close();
-						stream.Close();
+						fileStream.Close();
+						responseStream.Close();
 						mState = DownloadState.FINISHED;
 						// On success the total is the number of bytes written, not the header
 						// length.
-						mDownloadedBytes?.Invoke(num7, num7, DownloadUpdateState.DOWNLOAD_SUC);
+						mDownloadedBytes?.Invoke(downloaded, downloaded, DownloadUpdateState.DOWNLOAD_SUC);
 					}
 				}
 				catch (Exception)
 				{
 					// The streams of the failed try are closed, so the retry can open the file again.
-					stream2?.Close();
-					stream?.Close();
+					fileStream?.Close();
+					responseStream?.Close();
 					// Waits about one second before retrying (100 sleeps of 10 ms) and checks for
 					// a stop after each sleep.
 					mDownloadedBytes?.Invoke(0L, 0L, DownloadUpdateState.DOWNLOAD_ERROR_RETRY);
-					int i;
-					for (i = 0; i < 100; i++)
+					for (int i = 0; i < 100; i++)
 					{
 						Thread.Sleep(10);
 						if (isStoped)
 						{
-							if (stream2 != null)
+							if (fileStream != null)
 							{
-								stream2.Close();
-								stream.Close();
+								fileStream.Close();
+								responseStream.Close();
 							}
 							OnCancelTask();
 							return;
@@ -151,10 +150,10 @@ public class DownloadThread
 					}
 					if (isStoped)
 					{
-						if (stream2 != null)
+						if (fileStream != null)
 						{
-							stream2.Close();
-							stream.Close();
+							fileStream.Close();
+							responseStream.Close();
 						}
 						OnCancelTask();
 						break;

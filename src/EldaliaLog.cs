@@ -20,13 +20,13 @@ public class EldaliaLog
 		{
 			return;
 		}
-		string str = "/" + DateTime.Now.ToString($"[LOG_Space{tag}]MM_dd HH_mm_ss") + ".log";
-		string logPath = GeFLOGPath();
+		string fileName = "/" + DateTime.Now.ToString($"[LOG_Space{tag}]MM_dd HH_mm_ss") + ".log";
+		string logPath = GetLogPath();
 		if (!Directory.Exists(logPath))
 		{
 			Directory.CreateDirectory(logPath);
 		}
-		LogPath = logPath + str;
+		LogPath = logPath + fileName;
 		// Each line reaches the file right away, so the log is complete even if the process dies.
 		m_logWriter = new StreamWriter(LogPath);
 		m_logWriter.AutoFlush = true;
@@ -49,7 +49,7 @@ public class EldaliaLog
 		Info("env-----------------------end");
 	}
 
-	private static string GeFLOGPath()
+	private static string GetLogPath()
 	{
 		return "./Logs";
 	}

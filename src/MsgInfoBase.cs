@@ -31,12 +31,12 @@ public class MsgInfoBase
         // EncodeParams escapes each value and then the whole string, separators included, so it is
         // unescaped as a whole before splitting and each value once more after. A pair without '='
         // or a repeated name throws.
-        p =Uri.UnescapeDataString(p);
-        string[] array = p.Split('&');
-        for (int i = 0; i < array.Length; i++)
+        p = Uri.UnescapeDataString(p);
+        string[] pairs = p.Split('&');
+        for (int i = 0; i < pairs.Length; i++)
         {
-            string[] array2 = array[i].Split('=');
-            dictionary.Add(array2[0], Uri.UnescapeDataString(array2[1]));
+            string[] pair = pairs[i].Split('=');
+            dictionary.Add(pair[0], Uri.UnescapeDataString(pair[1]));
         }
         DecodeParams(dictionary);
     }
@@ -50,18 +50,18 @@ public class MsgInfoBase
     {
         FieldInfo[] fields = GetType().GetFields();
         string text = "";
-        bool flag = false;
+        bool hasValue = false;
         for (int i = 0; i < fields.Length; i++)
         {
             string name = fields[i].Name;
             object value = fields[i].GetValue(this);
             if (value != null)
             {
-                text =string.Concat(text,name, "=", value != null ? Uri.EscapeDataString(value.ToString()) : null, (i == fields.Length - 1) ? "" : "&");
-                flag = true;
+                text = string.Concat(text, name, "=", Uri.EscapeDataString(value.ToString()), (i == fields.Length - 1) ? "" : "&");
+                hasValue = true;
             }
         }
-        if (flag)
+        if (hasValue)
         {
             return Uri.EscapeDataString(text);
         }

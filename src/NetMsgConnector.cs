@@ -97,21 +97,21 @@ public class NetMsgConnector
 		{
 			return;
 		}
-		HttpListenerContext httpListenerContext = httpListener.EndGetContext(ar);
+		HttpListenerContext context = httpListener.EndGetContext(ar);
 		// Re-arms the listener before handling this request, so the next request can be accepted
 		// while this one is processed.
 		httpListener.BeginGetContext(mAsyncCallBack, httpListener);
 		// Collapses doubled slashes so "//addWindow" matches "/addWindow". The query part goes to
 		// the message decoder.
-		string[] array = httpListenerContext.Request.RawUrl.Replace("//", "/").Split('?');
-		string urlEndFix = array[0];
+		string[] urlParts = context.Request.RawUrl.Replace("//", "/").Split('?');
+		string urlEndFix = urlParts[0];
 		string getParams = null;
-		if (array.Length > 1)
+		if (urlParts.Length > 1)
 		{
-			getParams = array[1];
+			getParams = urlParts[1];
 		}
 		MsgInfoBase data = HandleMsg(urlEndFix, getParams);
-		HttpListenerResponse response = httpListenerContext.Response;
+		HttpListenerResponse response = context.Response;
 		response.StatusCode = 200;
 		response.ContentType = "charset=UTF-8";
 		response.ContentEncoding = Encoding.ASCII;
@@ -170,8 +170,7 @@ public class NetMsgConnector
 	{
 		using (MemoryStream memoryStream = new MemoryStream())
 		{
-			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			binaryFormatter.Serialize(memoryStream, obj);
+			new BinaryFormatter().Serialize(memoryStream, obj);
 			return memoryStream.ToArray();
 		}
 	}
@@ -180,8 +179,7 @@ public class NetMsgConnector
 	{
 		using (MemoryStream serializationStream = new MemoryStream(Bytes))
 		{
-			BinaryFormatter binaryFormatter = new BinaryFormatter();
-			return binaryFormatter.Deserialize(serializationStream);
+			return new BinaryFormatter().Deserialize(serializationStream);
 		}
 	}
 
@@ -203,10 +201,10 @@ public class NetMsgConnector
 		MsgInfoBase msgInfoBase = (MsgInfoBase)mUrlBeanCache[urlEndFix].Value.Assembly.CreateInstance(mUrlBeanCache[urlEndFix].Value.Name);
 		if (cib != null)
 		{
-			string text = cib.EncodeParams();
-			if (text != null)
+			string query = cib.EncodeParams();
+			if (query != null)
 			{
-				urlEndFix = urlEndFix + "?" + text;
+				urlEndFix = urlEndFix + "?" + query;
 			}
 		}
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(preFix + urlEndFix);
@@ -260,17 +258,17 @@ public class NetMsgConnector
 	/// </summary>
 	private string GenHMacSHA256(Dictionary<string, string> jsonMap, string appSecret)
 	{
-		List<string> list = new List<string>(jsonMap.Keys);
-		list.Sort();
+		List<string> keys = new List<string>(jsonMap.Keys);
+		keys.Sort();
 		StringBuilder stringBuilder = new StringBuilder();
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < keys.Count; i++)
 		{
-			if (!list[i].Equals("signature"))
+			if (!keys[i].Equals("signature"))
 			{
-				string text = jsonMap[list[i]].Trim();
-				if (text.Length > 0)
+				string value = jsonMap[keys[i]].Trim();
+				if (value.Length > 0)
 				{
-					stringBuilder.Append(list[i]).Append("=").Append(text)
+					stringBuilder.Append(keys[i]).Append("=").Append(value)
 						.Append("&");
 				}
 			}
@@ -278,9 +276,9 @@ public class NetMsgConnector
 		stringBuilder.Append("appSecret=").Append(appSecret);
 		// The logged text stops before the secret value.
 		EldaliaLog.Debug("签名拼的字符串:" + stringBuilder.ToString(0, stringBuilder.Length - (appSecret ?? "").Length));
-		using (HMACSHA256 hMACSHA = new HMACSHA256(Encoding.UTF8.GetBytes(appSecret)))
+		using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(appSecret)))
 		{
-			return ToHexString(hMACSHA.ComputeHash(Encoding.UTF8.GetBytes(stringBuilder.ToString()))).ToUpper();
+			return ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringBuilder.ToString()))).ToUpper();
 		}
 	}
 
@@ -314,9 +312,8 @@ public class NetMsgConnector
 
 	public void CheckVersion(OnVersionResultDelegate call)
     {
-        string url = null;
         string appSecret = "YOUR_APP_SECRET";
-        url = Consts.UPDATE_URL + "/tdp-api/f-operate/v1/getOperateUpgradeList";
+        string url = Consts.UPDATE_URL + "/tdp-api/f-operate/v1/getOperateUpgradeList";
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         dictionary.Add("appId", "YOUR_APP_ID");
         dictionary.Add("clientType", "eldalia_windows");
@@ -341,15 +338,15 @@ public class NetMsgConnector
         }
         dictionary.Add("resourceList", "[{\"packageName\":\"eldalia_windows\",\"versionCode\":0}]");
         // A missing value returns the "" default, which is replaced below.
-        string text = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "productName", "").ToString();
-        if (string.IsNullOrEmpty(text))
+        string systemVersion = Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", "productName", "").ToString();
+        if (string.IsNullOrEmpty(systemVersion))
         {
-            text = "Unknow System Version";
+            systemVersion = "Unknow System Version";
         }
-        dictionary.Add("systemversion", text);
+        dictionary.Add("systemversion", systemVersion);
         // Signed before "signature" is added; GenHMacSHA256 skips that key anyway.
-        string value = GenHMacSHA256(dictionary, appSecret);
-        dictionary.Add("signature", value);
+        string signature = GenHMacSHA256(dictionary, appSecret);
+        dictionary.Add("signature", signature);
         string jsonData = Convert2Json(dictionary);
         EldaliaLog.Info("发送版本的json:" + jsonData);
         // The request runs on a worker thread. call runs there too, and is not invoked on failure.
@@ -367,16 +364,15 @@ public class NetMsgConnector
             {
                 HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
-                string text2 = streamReader.ReadToEnd();
-                EldaliaLog.Info("版本json返回:" + text2);
+                string result = streamReader.ReadToEnd();
+                EldaliaLog.Info("版本json返回:" + result);
                 streamReader.Close();
                 httpWebResponse.Close();
-                call?.Invoke(text2);
+                call?.Invoke(result);
             }
             catch (Exception)
             {
             }
-            return;
         });
     }
 
@@ -412,18 +408,18 @@ public class NetMsgConnector
 	/// </summary>
 	public void DownloadFile(string url, string saveFileName, DownloadThread.UIThreadDelegate call)
 	{
-		DownloadThread value;
-		if (mDownloadingMaps.TryGetValue(url, out value))
+		DownloadThread downloadThread;
+		if (mDownloadingMaps.TryGetValue(url, out downloadThread))
 		{
-			if (value.downloadState == DownloadState.DOWNLOADING || value.downloadState == DownloadState.STOPING)
+			if (downloadThread.downloadState == DownloadState.DOWNLOADING || downloadThread.downloadState == DownloadState.STOPING)
 			{
 				return;
 			}
 			mDownloadingMaps.Remove(url);
 		}
-		value = new DownloadThread();
-		mDownloadingMaps.Add(url, value);
-		value.BeginDownload(url, saveFileName, call);
+		downloadThread = new DownloadThread();
+		mDownloadingMaps.Add(url, downloadThread);
+		downloadThread.BeginDownload(url, saveFileName, call);
 	}
 
 	/// <summary>
@@ -432,10 +428,10 @@ public class NetMsgConnector
 	/// </summary>
 	public bool CancelDownload(string url)
 	{
-		DownloadThread value;
-		if (mDownloadingMaps.TryGetValue(url, out value))
+		DownloadThread downloadThread;
+		if (mDownloadingMaps.TryGetValue(url, out downloadThread))
 		{
-			value.StopDownload();
+			downloadThread.StopDownload();
 			mDownloadingMaps.Remove(url);
 			return true;
 		}
@@ -444,10 +440,10 @@ public class NetMsgConnector
 
 	public DownloadThread GetDownloadThread(string url)
 	{
-		DownloadThread value;
-		if (mDownloadingMaps.TryGetValue(url, out value))
+		DownloadThread downloadThread;
+		if (mDownloadingMaps.TryGetValue(url, out downloadThread))
 		{
-			return value;
+			return downloadThread;
 		}
 		return null;
 	}

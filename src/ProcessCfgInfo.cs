@@ -27,11 +27,11 @@ public class ProcessCfgInfo
 		{
 			// GetProcessById throws once the process has exited. MainModule can throw for
 			// processes this app cannot open.
-			using (Process processById = Process.GetProcessById(pid))
+			using (Process process = Process.GetProcessById(pid))
 			{
-				if (processById != null)
+				if (process != null)
 				{
-					fileName = processById.MainModule.FileName;
+					fileName = process.MainModule.FileName;
 				}
 			}
 		}
