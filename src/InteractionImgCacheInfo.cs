@@ -5,7 +5,7 @@ using WindowsUI.comps;
 
 public class InteractionImgCacheInfo
 {
-	public nint mHwd = IntPtr.Zero;
+	public IntPtr mHwd = IntPtr.Zero;
 
 	public int mPid = -1;
 

@@ -22,7 +22,7 @@ public class ProcessCfgInfo
 	{
 		index = info.index;
 		pid = info.mPid;
-		hwd = ((IntPtr)info.mHwd).ToInt64();
+		hwd = info.mHwd.ToInt64();
 		if (pid > 0)
 		{
 			// GetProcessById throws once the process has exited. MainModule can throw for

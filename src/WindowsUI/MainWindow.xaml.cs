@@ -465,7 +465,7 @@ namespace WindowsUI
                 Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new UIThreadDelegate(RefreshBtnState));
             }
             // handled is left false, so WPF and other hooks still see the message.
-            return System.IntPtr.Zero;
+            return IntPtr.Zero;
         }
 
         public delegate void UIThreadDelegate();
@@ -496,17 +496,9 @@ namespace WindowsUI
         private void OnUsbLinkStateChange()
         {
             // 从未连接 到 连接状态
-            bool newState = this.linked;
             // The current USB state replaces the cached flag. Nothing below runs unless the state
             // actually changed, so repeated device messages cost one query each.
-            if (CommonHelper.QueryEldaliaUsbLinked())
-            {
-                newState = true;
-            }
-            else
-            {
-                newState = false;
-            }
+            bool newState = CommonHelper.QueryEldaliaUsbLinked();
 
             if (linked == newState)
             {
@@ -517,9 +509,9 @@ namespace WindowsUI
             // Frame.Content holds the previous page until the navigation from a Source change
             // completes. Immediately after ReplacePage it may not be the new page yet.
             UIElement pageNow = (UIElement)contentFrame.Content;
-            if (pageNow is EnterCheckPage)
+            if (pageNow is EnterCheckPage enterCheckPage)
             {
-                ((EnterCheckPage)pageNow).RefreshBtnState();
+                enterCheckPage.RefreshBtnState();
                 WaitUnityHandler.handler.StopUnityThread();
             }
             else if (!linked)

@@ -31,7 +31,7 @@ namespace WindowsUI.comps
         public EldaliaPlayer()
         {
             InitializeComponent();
-            timer.Tick += new EventHandler(TimerTick);//计时器事件
+            timer.Tick += TimerTick;//计时器事件
         }
 
         /// <summary>

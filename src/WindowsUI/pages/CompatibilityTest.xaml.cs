@@ -51,7 +51,7 @@ namespace WindowsUI.pages
             // Started after the progress is reset to 0, so the first tick always begins from zero.
             mDpTimer = new DispatcherTimer(); //看门狗定时器
             mDpTimer.Interval = TimeSpan.FromSeconds(1);
-            mDpTimer.Tick += new EventHandler(Dptimer_Tick);
+            mDpTimer.Tick += Dptimer_Tick;
             mDpTimer.Start();
 
             // Runs alongside the animation; the readings are only read back when the timer

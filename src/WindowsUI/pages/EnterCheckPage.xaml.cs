@@ -62,7 +62,7 @@ namespace WindowsUI.pages
 
         private void PrivateStateSelected(object sender, RoutedEventArgs e)
         {
-            selectPrivate.Visibility = Visibility.Visible; ;
+            selectPrivate.Visibility = Visibility.Visible;
             unselectPrivate.Visibility = Visibility.Hidden;
         }
 

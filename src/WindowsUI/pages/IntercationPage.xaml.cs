@@ -153,8 +153,7 @@ namespace WindowsUI.pages
             // current layout by looking for the disabled button.
             mLeftMenuBtns[index].IsEnabled = !isSelect;
             ImageBrush bh = (ImageBrush)mLeftMenuBtns[index].Background;
-            var rtSource = isSelect ? mSelectedImages[index] : mNormalImages[index];
-            bh.ImageSource = rtSource;
+            bh.ImageSource = isSelect ? mSelectedImages[index] : mNormalImages[index];
             if (isSelect)
             {
                 // Switching layout loads a new sub-page and clears earlier drops before telling
@@ -164,7 +163,7 @@ namespace WindowsUI.pages
                 cm.type = index;
                 CtrlCenter.ins.dragCtrl.ClearDropInfos();
                 NetMsgConnector.ins.SendHttpMsg(NetMsgEvents.MODIFY_WINDOWS_MODE, onMsgRes, cm);             
-                EldaliaLog.Debug(new object[] { "InteractionPage.ModifyLeftBtnImgBg 切换左边页签:" + index });
+                EldaliaLog.Debug("InteractionPage.ModifyLeftBtnImgBg 切换左边页签:" + index);
             }
         }
 
@@ -172,8 +171,7 @@ namespace WindowsUI.pages
         {
             // A null element means no target pane; the stored config and icons are still
             // refreshed.
-            if (ele
-                == null)
+            if (ele == null)
             {
                 UpdateCfg();
                 UpdateLeftMenuIcon(mLocalCfg, mLocalCfg.type);
@@ -185,25 +183,23 @@ namespace WindowsUI.pages
                 System.Diagnostics.Process proc = System.Diagnostics.Process.GetProcessById(pid);
                 if (proc == null)
                 {
-                    EldaliaLog.Error(new object[] { "IntercationPage.onDropDownAction该窗体获取不到进程信息.pid:"+pid });
+                    EldaliaLog.Error("IntercationPage.onDropDownAction该窗体获取不到进程信息.pid:"+pid);
                     return;
                 }
                 CPutWindows putWindow = new CPutWindows();
                 putWindow.mPid = pid;
                 putWindow.mHwd = hwd.ToInt64();
-                InteractionSubPageInterface cp = (InteractionSubPageInterface)interactionPagesContent.Content;
                 putWindow.position = CtrlCenter.ins.dragCtrl.HandleProcessDrop(ele,hwd,pid,CommonHelper.GetIcon(proc.MainModule.FileName));
-                EldaliaLog.Info(new object[] { 
+                EldaliaLog.Info(
                     "InteractionPage.onDropDownAction 拖动进了应用:"+ proc.MainModule.FileName + 
-                    " 位置:" + putWindow.position + "  句柄:" + putWindow.mHwd
-                });
+                    " 位置:" + putWindow.position + "  句柄:" + putWindow.mHwd);
                 UpdateCfg();
                 UpdateLeftMenuIcon(mLocalCfg, mLocalCfg.type);
                 // -1 from HandleProcessDrop marks a failed placement; the config is already saved,
                 // but no /addWindow is sent.
                 if (putWindow.position == -1)
                 {
-                    EldaliaLog.Error(new object[] { "位置设置错误." });
+                    EldaliaLog.Error("位置设置错误.");
                     return;
                 }
 
@@ -211,7 +207,7 @@ namespace WindowsUI.pages
             }
             catch (Exception ex)
             { 
-                EldaliaLog.Error(new object[] { "IntercationPage.onDropDownAction:" + ex });
+                EldaliaLog.Error("IntercationPage.onDropDownAction:" + ex);
             }
         }
         private void onMsgRes(MsgInfoBase mib) { }

@@ -143,7 +143,7 @@ namespace WindowsUI.pages
                 this.localUpdatePackageFile + " " +
                 Consts.FilterFiles + " " + Consts.UPDATE_SAVE_PATH + " " + MainWindow.Instance().newVersionInfo.fixData.nextStartExe + " " +
                 //update.exe wait this process exit.
-                WindowsUI.scripts.CtrlCenter.ins.selfProcessId
+                CtrlCenter.ins.selfProcessId
                 ;
             startInfo.WorkingDirectory = Environment.CurrentDirectory;
             p.StartInfo = startInfo;

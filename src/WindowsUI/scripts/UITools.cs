@@ -108,8 +108,8 @@ namespace WindowsUI.scripts
             m_Thread.Start();
             // The main window is minimised right away; OnUnityClose sets it back to Normal once
             // the viewer process ends.
-            System.Windows.Application.Current.MainWindow.WindowState = System.Windows.WindowState.Minimized;
-            EldaliaLog.Debug(new object[] { "WaitUnityHandler.StartUnity:" + System.DateTime.UtcNow.ToString() });
+            Application.Current.MainWindow.WindowState = WindowState.Minimized;
+            EldaliaLog.Debug("WaitUnityHandler.StartUnity:" + DateTime.UtcNow.ToString());
         }
 
         public bool UnityHasInWork
@@ -132,7 +132,7 @@ namespace WindowsUI.scripts
             }
             catch (Exception ex)
             {
-                EldaliaLog.Error(new object[] { "WaitUnityHandler.StartUnity:" + ex });
+                EldaliaLog.Error("WaitUnityHandler.StartUnity:" + ex);
             }
             // A local copy, since StopUnityThread may clear the field at any moment.
             System.Diagnostics.Process process = m_unityProcess;
@@ -143,7 +143,7 @@ namespace WindowsUI.scripts
             m_Thread = null;
             m_unityProcess = null;
             process?.Dispose();
-            EldaliaLog.Debug(new object[] { "WaitUnityHandler.EndUnity:" + System.DateTime.UtcNow.ToString() });
+            EldaliaLog.Debug("WaitUnityHandler.EndUnity:" + DateTime.UtcNow.ToString());
             // WPF windows may only be touched on their own thread, so the restore is posted
             // through the dispatcher.
             m_MainWindow.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new UnityCloseDelegate(OnUnityClose));
@@ -166,7 +166,7 @@ namespace WindowsUI.scripts
 
         private void OnUnityClose() 
         {
-            m_MainWindow.WindowState = System.Windows.WindowState.Normal;
+            m_MainWindow.WindowState = WindowState.Normal;
         }
 
         public delegate void UnityCloseDelegate();
@@ -201,7 +201,7 @@ namespace WindowsUI.scripts
         /// Adding the same handle twice is ignored, so each window is reported once per
         /// registration.
         /// </summary>
-        public void RegProcessHwd(System.IntPtr hwd) 
+        public void RegProcessHwd(IntPtr hwd) 
         {
             lock (mWatchPtrs)
             {
@@ -232,7 +232,7 @@ namespace WindowsUI.scripts
                         }
                     }
                 }
-                System.Threading.Thread.Sleep(100);
+                Thread.Sleep(100);
             }
         }
 
@@ -240,7 +240,7 @@ namespace WindowsUI.scripts
         /// The watch thread removes the handle as it posts it, so the loop below finds it only if
         /// it was registered again since.
         /// </summary>
-        private void OnAppClose(System.IntPtr hwd) 
+        private void OnAppClose(IntPtr hwd) 
         {
             if (mProcessCloseCallBack != null) mProcessCloseCallBack(hwd);
             lock (mWatchPtrs)

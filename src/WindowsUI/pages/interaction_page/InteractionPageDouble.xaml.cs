@@ -24,7 +24,6 @@ namespace WindowsUI.pages.interaction_page
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
-            new InteractionImgCacheInfo();
             // Both icons use the same pop-up offset, set here before their slots are registered.
             leftMoveableIcon.SetPopOff(-84.5f);
             rightMoveableIcon.SetPopOff(-84.5f);
