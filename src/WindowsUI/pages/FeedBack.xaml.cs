@@ -12,18 +12,17 @@ namespace WindowsUI.pages
     public partial class FeedBack : Window
     {
         /// <summary>
-        /// The x argument sets Top and y sets Left, so callers pass the vertical coordinate first.
-        /// The offsets 154 and 216 match those used by UpdateCheck.
+        /// Placed at the given top and left plus the offsets 154 and 216, as UpdateCheck is.
         /// </summary>
-        public FeedBack(double x, double y)
+        public FeedBack(double top, double left)
         {
             // Reported before the window exists; OnClosed reports false, so every opened dialog
             // must be closed to balance the state.
             MainWindow.Instance().onDialogStateChange(true);
             InitializeComponent();
             WindowStartupLocation = WindowStartupLocation.Manual;
-            Top = x + 154;
-            Left = y + 216;
+            Top = top + 154;
+            Left = left + 216;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
