@@ -12,7 +12,8 @@ namespace WindowsUI.pages
         public string path;
         public void Init()
         {
-            (player = (WindowsUI.comps.EldaliaPlayer)this.videoFrame.Content).ResetMeida(path);
+            player = (WindowsUI.comps.EldaliaPlayer)this.videoFrame.Content;
+            player.ResetMeida(path);
         }
     }
     /// <summary>

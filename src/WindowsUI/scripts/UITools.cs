@@ -237,23 +237,11 @@ namespace WindowsUI.scripts
         }
 
         /// <summary>
-        /// The watch thread removes the handle as it posts it, so the loop below finds it only if
-        /// it was registered again since.
+        /// The watch thread has already removed the handle as it posted it.
         /// </summary>
         private void OnAppClose(IntPtr hwd) 
         {
             if (mProcessCloseCallBack != null) mProcessCloseCallBack(hwd);
-            lock (mWatchPtrs)
-            {
-                for (int i = 0; i < mWatchPtrs.Count; i++)
-                {
-                    if (mWatchPtrs[i] == hwd)
-                    {
-                        mWatchPtrs.RemoveAt(i);
-                        break;
-                    }
-                }
-            }
         }
     }
 
